@@ -534,10 +534,8 @@ namespace SalivaryAnalysisCore
                         ss.Time2Peak = (idx - 1) + (max - list[idx - 1]) / (list[idx] - list[idx - 1]) + 0.5 * m_ds4PlotRef.FrameDuration;
                     pos = idx;
                     b2 = true;
-                    // The method returns at the first sample equal to the maximum. If the first
-                    // sample at or above halfmax is also the peak, Time2HalfMax is not assigned in
-                    // this call.
-                    return;
+                    // b2 marks the first sample equal to the maximum. If the first sample at or
+                    // above halfmax is also the peak, Time2HalfMax is not assigned in this call.
                 }
 
                 // The previous sample is below halfmax here, so the interpolation denominator is
@@ -552,7 +550,7 @@ namespace SalivaryAnalysisCore
                     b1 = true;
                 }
 
-                if (b2 && idx < list.Count - 1 && list[idx + idx] >= halfmax && halfmax >= list[idx])
+                if (b2 && idx < list.Count - 1 && list[idx + 1] >= halfmax && halfmax >= list[idx])
                 {
                     //minute
                     if (idx == 0)
