@@ -46,9 +46,9 @@ namespace Novel2DPlot
             var pens = new[] { new Pen(Brushes.Red, 1.5), new Pen(Brushes.Blue, 1.5) };
             for (int c = 0; c < curves.Length; ++c)
             {
-                if (!drawn.Contains(curves[c]))
-                    continue;
                 var list = curves[c];
+                if (!drawn.Contains(list))
+                    continue;
                 for (int i = 1; i < list.Count; ++i)
                 {
                     dc.DrawLine(pens[c],
