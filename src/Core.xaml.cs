@@ -517,6 +517,9 @@ namespace SalivaryAnalysisCore
             // max 50 give 30.
             double halfmax = 0.5 * (min + max);
             int pos = -1;
+            // Times that this curve does not reach show -1, not a previous Compute's value.
+            ss.Time2HalfMax = -1;
+            ss.TimeHalf = -1;
             bool b1 = false;
             bool b2 = false;
             for (int idx = 0; idx < list.Count; ++idx)
@@ -535,7 +538,7 @@ namespace SalivaryAnalysisCore
                     pos = idx;
                     b2 = true;
                     // b2 marks the first sample equal to the maximum. If the first sample at or
-                    // above halfmax is also the peak, Time2HalfMax is not assigned in this call.
+                    // above halfmax is also the peak, Time2HalfMax stays -1.
                 }
 
                 // The previous sample is below halfmax here, so the interpolation denominator is
@@ -550,7 +553,9 @@ namespace SalivaryAnalysisCore
                     b1 = true;
                 }
 
-                if (b2 && idx < list.Count - 1 && list[idx + 1] >= halfmax && halfmax >= list[idx])
+                // The first fall to halfmax after the peak. The previous sample is above halfmax
+                // here, so the interpolation denominator is never zero.
+                if (b2 && idx > 0 && list[idx - 1] > halfmax && halfmax >= list[idx])
                 {
                     //minute
                     if (idx == 0)
