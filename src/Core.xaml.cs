@@ -129,7 +129,7 @@ namespace SalivaryAnalysisCore
             {
                 case "Update_Image":
                     // Only "Update_Image" does any work; every other content string is ignored.
-                    if (Activity as SalivaryAnalysisCoreActivity is SalivaryAnalysisCoreActivity act && act.SalivaryInstance != null)
+                    if (Activity is SalivaryAnalysisCoreActivity act && act.SalivaryInstance != null)
                     {
                         int nd = act.SalivaryInstance.nmMultiframeModule.NumberOfDetectors;
                         int ne = act.SalivaryInstance.nmMultiframeModule.NumberOfEnergyWindows;
@@ -193,7 +193,7 @@ namespace SalivaryAnalysisCore
         public void AddDrawingWnd(INovelGeneralDrawingWnd drawingWnd)
         {
             // Windows that are not UIElements are ignored without error.
-            if (drawingWnd as UIElement is UIElement element)
+            if (drawingWnd is UIElement element)
             {
                 ImageGrid.Children.Add(element);
             }
@@ -201,7 +201,7 @@ namespace SalivaryAnalysisCore
 
         public void RemoveDrawingWnd(INovelGeneralDrawingWnd drawingWnd)
         {
-            if (drawingWnd as UIElement is UIElement element)
+            if (drawingWnd is UIElement element)
             {
                 ImageGrid.Children.Remove(element);
             }
