@@ -127,7 +127,7 @@ namespace SalivaryAnalysisCore
         {
             switch (updateContent)
             {
-                case "Update_Image":
+                case CoreActivityDefine.UpdateImage:
                     // Only "Update_Image" does any work; every other content string is ignored.
                     if (Activity is SalivaryAnalysisCoreActivity act && act.SalivaryInstance != null)
                     {
