@@ -3,6 +3,7 @@ using NovelGeneralFactoryNS;
 using NovelImageControllerNS;
 using NovelImageInterface;
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Windows;
@@ -137,20 +138,20 @@ namespace SalivaryAnalysisCore
 
                         {
                             //fill in params
-                            var l = new System.Collections.Generic.List<int>();
+                            var l = new List<int>();
                             // The lists hold 1-based numbers. Example: nd = 2 gives [1, 2].
                             for (int i = 0; i < nd; ++i) l.Add(i + 1);
                             m_paramsRef.ListDetectors = l;
                         }
                         {
                             //fill in params
-                            var l = new System.Collections.Generic.List<int>();
+                            var l = new List<int>();
                             for (int i = 0; i < ne; ++i) l.Add(i + 1);
                             m_paramsRef.ListEnergy = l;
                         }
                         {
                             //fill in params
-                            var l = new System.Collections.Generic.List<int>();
+                            var l = new List<int>();
                             for (int i = 0; i < np; ++i) l.Add(i + 1);
                             m_paramsRef.ListPhases = l;
                         }
@@ -430,14 +431,14 @@ namespace SalivaryAnalysisCore
         /// <param name="RightBK"></param>
         private void doStatics<T>(NovelAnnoObject Left, NovelAnnoObject Right, NovelAnnoObject LeftBK, NovelAnnoObject RightBK)
         {
-            System.Collections.Generic.List<double> listCountsA = new System.Collections.Generic.List<double>();
+            List<double> listCountsA = new List<double>();
             int nNumOfPixelsA = 0;
-            System.Collections.Generic.List<double> listCountsB = new System.Collections.Generic.List<double>();
+            List<double> listCountsB = new List<double>();
             int nNumOfPixelsB = nNumOfPixelsA;
-            System.Collections.Generic.List<double> listCountsBKL = new System.Collections.Generic.List<double>();
+            List<double> listCountsBKL = new List<double>();
             int nNumOfPixelsBKL = nNumOfPixelsA;
-            System.Collections.Generic.List<double> listDataA = new System.Collections.Generic.List<double>();
-            System.Collections.Generic.List<double> listDataB = new System.Collections.Generic.List<double>();
+            List<double> listDataA = new List<double>();
+            List<double> listDataB = new List<double>();
 
 
             // RightBK is null only in 唾液腺 mode, where the single left background corrects both
@@ -464,7 +465,7 @@ namespace SalivaryAnalysisCore
             {
                 //maybe this is not a best implement method
                 //we can add overload 'analyzeROI<T>' for background roi
-                System.Collections.Generic.List<double> listCountsBKR = new System.Collections.Generic.List<double>();
+                List<double> listCountsBKR = new List<double>();
                 int nNumOfPixelsBKR = nNumOfPixelsA;
 
                 if (analyzeROI<T>(Left, ref listCountsA, ref nNumOfPixelsA)
@@ -507,7 +508,7 @@ namespace SalivaryAnalysisCore
             }
         }
 
-        private void retrieveCurveInfo(SalivaryStatics ss, System.Collections.Generic.List<double> list)
+        private void retrieveCurveInfo(SalivaryStatics ss, List<double> list)
         {
             // The list is never empty here, because doStatics calls this only after calcIntegral
             // accepted both lists.
@@ -567,7 +568,7 @@ namespace SalivaryAnalysisCore
             }
         }
 
-        private bool analyzeROI<T>(NovelAnnoObject roi, ref System.Collections.Generic.List<double> listCounts, ref int nNumOfPixels)
+        private bool analyzeROI<T>(NovelAnnoObject roi, ref List<double> listCounts, ref int nNumOfPixels)
         {
             if (roi == null || m_paramsRef == null)
                 return false;
@@ -613,7 +614,7 @@ namespace SalivaryAnalysisCore
             // Pixel membership is tested once, on the first frame. The same index list is then
             // summed for every later frame, so each frame is measured over an identical pixel set.
             T[] framedata = ii.GetFrame(m_paramsRef.ListDetectors[m_paramsRef.SelectedDectorIdx], m_paramsRef.ListEnergy[m_paramsRef.SelectedEnergyIdx], m_paramsRef.ListPhases[m_paramsRef.SelectedPhaseIdx], -1)[0]?.GetPixelData<T>();
-            var listPixelIdx = new System.Collections.Generic.List<int>();
+            var listPixelIdx = new List<int>();
             for (int y = miny; y < maxy; ++y)
             {
                 for (int x = minx; x < maxx; ++x)
@@ -644,7 +645,7 @@ namespace SalivaryAnalysisCore
             return true;
         }
 
-        private bool calcIntegral(ref double dIntegral, ref System.Collections.Generic.List<double> listData)
+        private bool calcIntegral(ref double dIntegral, ref List<double> listData)
         {
             var ii = (Activity as SalivaryAnalysisCoreActivity)?.SalivaryInstance;
             if (ii == null || listData.Count == 0)
