@@ -1,5 +1,3 @@
-using System.Security.Policy;
-using System.Windows.Media.Media3D;
 using NovelGeneralActivity;
 using NovelProtocolInterface;
 using NovelImageObjectNS;
@@ -28,7 +26,7 @@ namespace SalivaryAnalysisCore
         /// The setter ignores its value, so the instance can only be replaced by the input step
         /// below.
         /// </summary>
-        public NovelImageObjectNS.NovelInstance SalivaryInstance
+        public NovelInstance SalivaryInstance
         {
             get
             { return m_salivaryInstance; }
@@ -37,7 +35,7 @@ namespace SalivaryAnalysisCore
             }
         }
 
-        private NovelImageObjectNS.NovelInstance m_salivaryInstance = null;
+        private NovelInstance m_salivaryInstance = null;
 
         public SalivaryAnalysisCoreActivity():base()
         {
