@@ -517,46 +517,44 @@ namespace SalivaryAnalysisCore
             // halfmax is the midpoint between min and max, not half of max. Example: min 10 and
             // max 50 give 30.
             double halfmax = 0.5 * (min + max);
-            int pos = -1;
             // Times that this curve does not reach show -1, not a previous Compute's value.
             ss.Time2HalfMax = -1;
             ss.TimeHalf = -1;
-            bool b1 = false;
-            bool b2 = false;
+            bool bHalfMaxReached = false;
+            bool bPeakReached = false;
             for (int idx = 0; idx < list.Count; ++idx)
             {
                 // The time is linearly interpolated between the previous sample and this one, plus
                 // half a frame, so values sit at frame centres. The index counts as minutes
                 // because UpdatePanel sets a one-minute frame. At the peak the fraction is 1, so a
                 // peak at index 3 gives 3.5.
-                if (list[idx] >= max && !b2)
+                if (list[idx] >= max && !bPeakReached)
                 {
                     //minute
                     if (idx == 0)
                         ss.Time2Peak = 0 + 0.5 * m_ds4PlotRef.FrameDuration;
                     else
                         ss.Time2Peak = (idx - 1) + (max - list[idx - 1]) / (list[idx] - list[idx - 1]) + 0.5 * m_ds4PlotRef.FrameDuration;
-                    pos = idx;
-                    b2 = true;
-                    // b2 marks the first sample equal to the maximum. If the first sample at or
+                    bPeakReached = true;
+                    // This marks the first sample equal to the maximum. If the first sample at or
                     // above halfmax is also the peak, Time2HalfMax stays -1.
                 }
 
                 // The previous sample is below halfmax here, so the interpolation denominator is
                 // never zero.
-                if (!b2 && !b1 && list[idx] >= halfmax)
+                if (!bPeakReached && !bHalfMaxReached && list[idx] >= halfmax)
                 {
                     //minute
                     if (idx == 0)
                         ss.Time2HalfMax = 0 + 0.5 * m_ds4PlotRef.FrameDuration;
                     else
                         ss.Time2HalfMax = (idx - 1) + (halfmax - list[idx - 1]) / (list[idx] - list[idx - 1]) + 0.5 * m_ds4PlotRef.FrameDuration;
-                    b1 = true;
+                    bHalfMaxReached = true;
                 }
 
                 // The first fall to halfmax after the peak. The previous sample is above halfmax
                 // here, so the interpolation denominator is never zero.
-                if (b2 && idx > 0 && list[idx - 1] > halfmax && halfmax >= list[idx])
+                if (bPeakReached && idx > 0 && list[idx - 1] > halfmax && halfmax >= list[idx])
                 {
                     //minute
                     if (idx == 0)
